@@ -703,15 +703,15 @@ namespace SPATHAMouseFirmwareUpdate
                         else
                         {
                             //沒有firmware通訊進入ISP模式
-                            start();
+                            ISPLibrary.SonixUpdate.Start();
                             return;
                         }
                         #endregion
                     }
                 }
             }
-            // Without "-s", an unsupported version goes to ISP at once. Otherwise the user
-            // confirms with ok, which calls start().
+            // Without "-s", an unsupported version or no valid reply goes to ISP at once.
+            // Otherwise the user confirms with ok, which calls start().
             if (FWVersion[0] == 0xb0)
             {
                 if ((FWVersion[3] <= oldver && isBoot == 0x4201) || (FWVersion[3] <= 0x9 && isBoot == 0x4200))
@@ -767,7 +767,7 @@ namespace SPATHAMouseFirmwareUpdate
                 close.Visibility = Visibility.Hidden;
                 ok.Visibility = Visibility.Hidden;
 
-                start();
+                ISPLibrary.SonixUpdate.Start();
 
 
 
