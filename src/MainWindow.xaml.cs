@@ -39,7 +39,7 @@ namespace SPATHAMouseFirmwareUpdate
         /// Counts failed block sends over the whole transfer and is never reset; the tenth failure
         /// aborts.
         /// </summary>
-        private int C=0;
+        private int SendFailures=0;
         private string DevicePath;
         private string DevicePath2;
         /// <summary>
@@ -562,8 +562,8 @@ namespace SPATHAMouseFirmwareUpdate
                     // next tick.
                     if (!Functions.SetFeature(buffer, DevicePath))
                     {
-                        C = C + 1;
-                        if (C == 10)
+                        SendFailures = SendFailures + 1;
+                        if (SendFailures == 10)
                         {
                             UpdateFirmwareTimer.Stop();
                             GetCommandStatus.Stop();
@@ -632,15 +632,15 @@ namespace SPATHAMouseFirmwareUpdate
                 return;
             }
 
-            bool t;
-            int R = 0;
+            bool replied;
+            int tries = 0;
 
 
             // Up to 31 tries with no delay between them. A byte 0 of 0xb0 marks a valid reply, and
             // byte 3 holds the version.
             do
             {
-                R = R + 1;
+                tries = tries + 1;
 
                 //嘗試跟8.0的firnware取得通訊
                 Functions.SetFeature(new byte[] { 12, 196, 8, 00 }, DevicePath);
@@ -652,16 +652,16 @@ namespace SPATHAMouseFirmwareUpdate
                 //無效數據，持續嘗試fw通訊
                 if (FWVersion[0] != 0xb0)
                 {
-                    t = false;
+                    replied = false;
                     continue;
                 }
                 else
                 {
-                    t = true;
+                    replied = true;
                     break;
                 }
 
-            } while (R <= 30 && !t);
+            } while (tries <= 30 && !replied);
 
 
 
