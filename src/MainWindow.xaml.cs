@@ -133,7 +133,7 @@ namespace SPATHAMouseFirmwareUpdate
             // Two's-complement negation, so the sum plus the checksum is 0 mod 256; a sum of 0x37
             // gives 0xC9. A zero sum is skipped because 255 - 0 + 1 = 256 would make
             // Convert.ToByte throw.
-            if (Convert.ToInt16(u8checksum) != 0)
+            if (u8checksum != 0)
             {
                 u8checksum = Convert.ToByte((255 - u8checksum) + 1);
             }
@@ -194,7 +194,7 @@ namespace SPATHAMouseFirmwareUpdate
                 CUKey = CUKey.OpenSubKey("Software", true);
                 CUKey = CUKey.OpenSubKey("BRIVERIA", true);
                 CUKey = CUKey.OpenSubKey("ROG Armoury", true);
-                if ((CUKey.GetValue("CheckFirmware") != null) == true)
+                if (CUKey.GetValue("CheckFirmware") != null)
                 {
 
                     if (CUKey.GetValue("CheckFirmware").ToString() == "TRUE")
@@ -353,11 +353,11 @@ namespace SPATHAMouseFirmwareUpdate
             {
                 U8checksum += buffer[i];
             }
-            if (Convert.ToInt16(U8checksum) != 0)
+            if (U8checksum != 0)
             {
                 U8checksum = Convert.ToByte((255 - U8checksum) + 1);
             }
-            buffer[3] = Convert.ToByte(U8checksum);
+            buffer[3] = U8checksum;
             Functions.SetFeature(buffer, DevicePath);
             Functions.DelayTime(1000);
 
@@ -372,11 +372,11 @@ namespace SPATHAMouseFirmwareUpdate
             {
                 U8checksum += buffer[i];
             }
-            if (Convert.ToInt16(U8checksum) != 0)
+            if (U8checksum != 0)
             {
                 U8checksum = Convert.ToByte((255 - U8checksum) + 1);
             }
-            buffer[3] = Convert.ToByte(U8checksum);
+            buffer[3] = U8checksum;
 
             Functions.SetFeature(buffer, DevicePath);
 
@@ -462,14 +462,14 @@ namespace SPATHAMouseFirmwareUpdate
                 {
                     byte[] buffer = Functions.GetFeature(12, DevicePath, 9);
 
-                    if (Convert.ToInt16(buffer[0]) != 0xb0)
+                    if (buffer[0] != 0xb0)
                     {
                         FwUpdateStatus[0] -= 1;
                         CheckCMDOK = true;
                     }
                     else
                     {
-                        if (Convert.ToInt16(buffer[0]) == 0xb0)
+                        if (buffer[0] == 0xb0)
                         {
                             CheckCMDOK = true;
                         }
@@ -553,11 +553,11 @@ namespace SPATHAMouseFirmwareUpdate
                         u8checksum += buffer[i];
                     }
 
-                    if (Convert.ToInt16(u8checksum) != 0)
+                    if (u8checksum != 0)
                     {
                         u8checksum = Convert.ToByte((255 - u8checksum) + 1);
                     }
-                    buffer[3] = Convert.ToByte(u8checksum);
+                    buffer[3] = u8checksum;
                     // On failure the index does not advance, so the same block is retried on the
                     // next tick.
                     if (!Functions.SetFeature(buffer, DevicePath))
