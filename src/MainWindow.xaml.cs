@@ -531,9 +531,8 @@ namespace SPATHAMouseFirmwareUpdate
                 else
                 {
 
-                    // Fills 50–100%: block 0 shows about 52.2 and block 22 shows 100. The literal
-                    // 23 must match FWBlock.
-                    progress.Value = 50 + ((FwUpdateStatus[0] + 1) / 23.0 * 50.0);
+                    // Fills 50–100%: block 0 shows about 52.2 and block 22 shows 100.
+                    progress.Value = 50 + ((FwUpdateStatus[0] + 1.0) / FWBlock * 50.0);
                     // Bytes 4–2051 carry the block. Byte 2052 stays 0 but is included in the
                     // checksum. Block 22 reads up to FWFILE[47103], so FWFILE needs at least 47104
                     // bytes.
