@@ -50,10 +50,3 @@ public class MainPage
         }
     }
 }
-
-/// <summary>
-/// The same texts under the name Lan.Language.
-/// </summary>
-public class Lan : MainPage
-{
-}

@@ -742,7 +742,7 @@ namespace SPATHAMouseFirmwareUpdate
             close.Content = MainPage.Language.Text_11;
             ok.Content = MainPage.Language.Text09;
             Finish.Content = MainPage.Language.Text08;
-            ResultText_Copy.Text = Lan.Language.Text223;
+            ResultText_Copy.Text = MainPage.Language.Text223;
             close.Visibility = Visibility.Visible;
             ok.Visibility = Visibility.Visible;
             Finish.Visibility = Visibility.Hidden;
